@@ -4,7 +4,6 @@ using Code.Infrastructure.Camera;
 using Code.Infrastructure.Input;
 using Code.OfficeGame.BattleMode.Actions.Player;
 using Code.OfficeGame.BattleMode.Marker;
-using Game.Gameplay.Player;
 using Code.Game.Gameplay.Player;
 using Cysharp.Threading.Tasks;
 using Game.Infrastructure.Input;

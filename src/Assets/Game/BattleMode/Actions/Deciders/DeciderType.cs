@@ -1,0 +1,9 @@
+namespace Code.OfficeGame.BattleMode.Actions.Deciders
+{
+    public enum DeciderType
+    {
+        AsIs,
+        Position,
+        Rotation
+    }
+}

@@ -1,0 +1,6 @@
+namespace Code.OfficeGame.BattleMode.Effects
+{
+    public class Effect
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Code.OfficeGame.BattleMode.Health
+{
+    public struct HealthData
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Code.OfficeGame.BattleMode.HitBoxes
+{
+    public class EntityHitBoxes : MonoBehaviour
+    {
+    }
+}

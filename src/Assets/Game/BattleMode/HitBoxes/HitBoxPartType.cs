@@ -1,0 +1,6 @@
+namespace Code.OfficeGame.BattleMode.HitBoxes
+{
+    public enum HitBoxPartType
+    {
+    }
+}

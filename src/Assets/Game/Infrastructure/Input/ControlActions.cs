@@ -1,0 +1,11 @@
+namespace Game.Infrastructure.Input
+{
+    public enum ControlActions
+    {
+        Rotation,
+        Select,
+        Confirm,
+        Cancel,
+        Mark
+    }
+}

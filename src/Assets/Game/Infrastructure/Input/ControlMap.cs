@@ -1,0 +1,7 @@
+namespace Game.Infrastructure.Input
+{
+    public enum ControlMap
+    {
+        PlayerStateMachine
+    }
+}

@@ -1,0 +1,10 @@
+namespace Code.OfficeGame.BattleMode.Actions
+{
+    public enum BattleActionType
+    {
+        None,
+        Move,
+        Wait,
+        Stugger
+    }
+}

@@ -1,0 +1,15 @@
+#region
+
+using UnityEngine;
+
+#endregion
+
+namespace Code.Game.Gameplay.Player
+{
+    public struct AICharacterInputs
+    {
+        public Vector3 MoveVector;
+
+        public Quaternion Look;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Code.Game.OfficeGame.Entities
+{
+    public class EntityTeamData
+    {
+    }
+}
