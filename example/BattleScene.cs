@@ -1,12 +1,17 @@
+using System;
+using System.IO;
 using System.Reflection;
 using Code.Game.Gameplay.Player;
+using Code.OfficeGame.BattleMode;
 using Code.OfficeGame.BattleMode.Actions;
 using Code.OfficeGame.BattleMode.Actions.HoloCopy;
 using Code.OfficeGame.BattleMode.Actions.Player;
 using Code.OfficeGame.BattleMode.Health;
+using Game.Infrastructure.Input;
 using KinematicCharacterController;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.InputSystem;
 
 namespace Example
 {
@@ -22,6 +27,8 @@ namespace Example
         public PlayerDecisionMarkerConfig MarkerConfig;
 
         public BattleActionParameters StuggerConfig;
+
+        public InputActionAsset InputActions;
 
         public static BattleScene Build(params BattleActionType[] actions)
         {
@@ -78,7 +85,34 @@ namespace Example
             scene.StuggerConfig.TotalFrames = 30;
             scene.StuggerConfig.TransitionFrames = 6;
 
+            string controls = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Controls.inputactions"));
+            scene.InputActions = InputActionAsset.FromJson(controls);
+
+            GameObject battleMode = new GameObject("BattleMode");
+            battleMode.SetActive(false);
+            BattleModeEntryPoint entryPoint = battleMode.AddComponent<BattleModeEntryPoint>();
+            entryPoint.Camera = scene.Camera;
+            entryPoint.InputActions = scene.InputActions;
+            entryPoint.MarkerConfig = scene.MarkerConfig;
+            entryPoint.ActionConfigs = new[] { scene.StuggerConfig };
+            entryPoint.Entity = scene.Player;
+            entryPoint.HoloCop = scene.HoloCop;
+            battleMode.SetActive(true);
+
             return scene;
+        }
+
+        public InputAction Action(ControlActions action)
+        {
+            return InputActions.FindActionMap(ControlMap.PlayerStateMachine.ToString()).FindAction(action.ToString());
+        }
+
+        // The camera looks at the floor point (x, 0, z) and the player marks it.
+        public void Aim(float x, float z)
+        {
+            Transform cameraTransform = Camera.transform;
+            cameraTransform.rotation = Quaternion.LookRotation(new Vector3(x, 0f, z) - cameraTransform.position, Vector3.up);
+            Action(ControlActions.Mark).Press();
         }
 
         private static void SetField(object target, string name, object value)

@@ -2,6 +2,7 @@
 // EngineLoop is the stand-in's own: the host calls Frame once a frame in place of the engine.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Cysharp.Threading.Tasks;
 using UnityEngine.AI;
 
@@ -15,6 +16,9 @@ namespace UnityEngine
 
         public static void Frame(float deltaTime = 1f / 60f)
         {
+            // No host's context: finished tasks resume their awaiters at once, on this thread, within the frame.
+            SynchronizationContext hostContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
             Time.unscaledDeltaTime = deltaTime;
 
             Component[] starting = PendingStarts.ToArray();
@@ -24,6 +28,7 @@ namespace UnityEngine
                 component.Send("Start");
 
             UniTask.RunYielded();
+            SynchronizationContext.SetSynchronizationContext(hostContext);
         }
 
         public static void Clear()
