@@ -10,7 +10,7 @@ namespace Tests
     {
         private static readonly Quaternion FacingRight = Quaternion.LookRotation(new Vector3(1f, 0f, 0f), Vector3.up);
 
-        private static (BattleActionData Data, int Ticks) Move(BattleScene scene, Vector3 point)
+        private static (BattleActionData Data, int Ticks) Move(BattleScene scene, Vector3 point, int firstTicks = 1000)
         {
             BattleActionMove move = new BattleActionMove();
             PositionBattleActionDeciderResult result = new PositionBattleActionDeciderResult
@@ -19,19 +19,23 @@ namespace Tests
                                                            Rotation = FacingRight
                                                        };
             BattleActionData data = move.MountAndGetFrames(scene.Player, result);
+            int ticks = Frames.Play(move, scene.Player, result, data, firstTicks);
 
-            return (data, Frames.Play(move, scene.Player, result, data));
+            // Facing the way while walking straight.
+            if (!data.Finished)
+                Assert.True(scene.Player.transform.rotation == Quaternion.LookRotation(point, Vector3.up));
+
+            return (data, ticks + Frames.Play(move, scene.Player, result, data));
         }
 
         [Fact]
-        public void MoveWalksStraightToAVisiblePointAndEndsFacingTheChosenRotation()
+        public void MoveWalksStraightToAVisiblePointFacingTheWayAndEndsFacingTheChosenRotation()
         {
             BattleScene scene = BattleScene.Build();
 
-            (BattleActionData data, int ticks) = Move(scene, new Vector3(1f, 0f, 5f));
+            (BattleActionData data, int ticks) = Move(scene, new Vector3(1f, 0f, 5f), 5);
 
             Assert.Equal(2, ((MovementBattleActionData)data).Corners.Length);
-            Assert.True(data.Finished);
             Assert.InRange(ticks, data.TotalFrames - 2, data.TotalFrames + 2);
             Frames.Near(new Vector3(1f, 0f, 5f), scene.Player.KinematicCharacterMotor.TransientPosition, 0.15f);
             Assert.True(scene.Player.transform.rotation == FacingRight);

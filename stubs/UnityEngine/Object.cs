@@ -83,8 +83,6 @@ namespace UnityEngine
             return component;
         }
 
-        public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault();
-
         public void SetActive(bool value)
         {
             activeSelf = value;
@@ -112,8 +110,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
 
         public Transform transform => gameObject.transform;
-
-        public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         public T[] GetComponentsInChildren<T>() =>
             transform.SelfAndDescendants().SelectMany(x => x.gameObject.Components).OfType<T>().ToArray();
