@@ -32,7 +32,7 @@ namespace Cysharp.Threading.Tasks
         {
             try
             {
-                await (_task ?? Task.CompletedTask).ConfigureAwait(false);
+                await this;
 
                 return false;
             }

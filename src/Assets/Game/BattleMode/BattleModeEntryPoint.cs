@@ -33,8 +33,6 @@ namespace Code.OfficeGame.BattleMode
 
         private Dictionary<DeciderType, BattleActionDecider> _deciders;
 
-        private Dictionary<BattleActionType, BattleAction> _actions;
-
         private CancellationTokenSource _previewTokenSource;
 
         private UniTask _preview;
@@ -52,17 +50,17 @@ namespace Code.OfficeGame.BattleMode
                             new RotationBattleActionDecider(cameraStateMachine, inputService, markerManager)
                         }.ToDictionary(x => x.DeciderType);
 
-            _actions = new BattleAction[]
-                       {
-                           new BattleActionNone(),
-                           new BattleActionMove(),
-                           new BattleActionWait(),
-                           new BattleActionStugger(new MultipleConfig<BattleActionParameters>(ActionConfigs))
-                       }.ToDictionary(x => x.ActionType);
+            Dictionary<BattleActionType, BattleAction> actions = new BattleAction[]
+                {
+                    new BattleActionNone(),
+                    new BattleActionMove(),
+                    new BattleActionWait(),
+                    new BattleActionStugger(new MultipleConfig<BattleActionParameters>(ActionConfigs))
+                }.ToDictionary(x => x.ActionType);
 
             foreach (BattleActionType actionType in Entity.battleActionTypes)
             {
-                BattleAction action = _actions[actionType];
+                BattleAction action = actions[actionType];
                 BattleActionDecisionResult result = await Decide(action);
                 Debug.Log($"{actionType}: {result.ResultCode}");
 
