@@ -44,6 +44,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AnimatorSnapshotPutsBackATransitionAtItsCapturedTimesWhenSlowed()
+        {
+            Animator animator = new GameObject("Animator").AddComponent<Animator>();
+            animator.speed = 0.5f;
+            animator.Play(Animator.StringToHash("Idle"), 0, 0f);
+            animator.CrossFadeInFixedTime(Animator.StringToHash("WalkBlend"), 0.5f);
+            animator.Update(0.2f);
+
+            AnimatorSnapshot snapshot = AnimatorSnapshot.GetSnapshot(animator);
+            animator.Play(Animator.StringToHash("Stugger"), 0, 0f);
+            snapshot.RestoreTo(animator);
+
+            Assert.Equal(0.1f, animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 4);
+            Assert.Equal(0.1f, animator.GetNextAnimatorStateInfo(0).normalizedTime, 4);
+            Assert.Equal(0.2f, animator.GetAnimatorTransitionInfo(0).normalizedTime, 4);
+        }
+
+        [Fact]
         public void DecisionResultSnapshotIsASeparateCopyAndIgnoresAnotherType()
         {
             PositionBattleActionDeciderResult result = new PositionBattleActionDeciderResult

@@ -87,7 +87,7 @@ namespace UnityEngine
             CrossFadeInFixedTime(stateNameHash, 0f, layer, normalizedTime * _current.length);
 
         public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1,
-                                         float fixedTimeOffset = 0f)
+                                         float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
         {
             AnimatorStateInfo state = new AnimatorStateInfo { fullPathHash = stateHashName, normalizedTime = fixedTimeOffset };
             _inTransition = fixedTransitionDuration > 0f;
@@ -95,7 +95,7 @@ namespace UnityEngine
             if (_inTransition)
             {
                 _next = state;
-                _transition = new AnimatorTransitionInfo { duration = fixedTransitionDuration };
+                _transition = new AnimatorTransitionInfo { duration = fixedTransitionDuration, normalizedTime = normalizedTransitionTime };
             }
             else
             {

@@ -177,19 +177,20 @@ namespace Code.OfficeGame.BattleMode.Actions
                 }
 
                 // 2. Look-ahead Transition Reconstruction
-                // Both states are rewound by the elapsed transition time, then the graph is advanced
-                // by that time so the blend resumes where it was captured.
+                // Both states are set at their captured times and the blend is started at its captured
+                // progress, so no other layer is advanced.
                 
-                float timeInCurrentState = layerState.NormalizedTime * layerState.StateLength - layerState.ElapsedTransitionTime;
-                float timeInNextState = layerState.NextNormalizedTime * layerState.NextStateLength - layerState.ElapsedTransitionTime;
+                float timeInCurrentState = layerState.NormalizedTime * layerState.StateLength;
+                float timeInNextState = layerState.NextNormalizedTime * layerState.NextStateLength;
 
                 // Step 1: Initialize base state with an instant cross-fade
                 targetAnimator.CrossFadeInFixedTime(layerState.FullPathHash, 0f, i, timeInCurrentState);
                 targetAnimator.Update(0f);      // Force graph initialization
 
-                // Step 2: Blend to target state over the full transition duration
-                targetAnimator.CrossFadeInFixedTime(layerState.NextFullPathHash, layerState.TotalTransitionDuration, i, timeInNextState);
-                targetAnimator.Update(layerState.ElapsedTransitionTime);      // Advance into the transition
+                // Step 2: Blend to target state over the full transition duration, from the elapsed part of it
+                targetAnimator.CrossFadeInFixedTime(layerState.NextFullPathHash, layerState.TotalTransitionDuration, i, timeInNextState,
+                                                    layerState.ElapsedTransitionTime / layerState.TotalTransitionDuration);
+                targetAnimator.Update(0f);      // flush graph evaluation
             }
 
             Transform root = targetAnimator.transform;
