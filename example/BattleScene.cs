@@ -22,7 +22,7 @@ namespace Example
 
         public EntityProperties Player;
 
-        public HoloCop HoloCop;
+        public HoloCopy HoloCopy;
 
         public PlayerDecisionMarkerConfig MarkerConfig;
 
@@ -66,14 +66,14 @@ namespace Example
             scene.Player.EntityHealth = player.AddComponent<EntityHealth>();
             player.SetActive(true);
 
-            GameObject holoCop = new GameObject("HoloCop");
-            holoCop.SetActive(false);
-            scene.HoloCop = holoCop.AddComponent<HoloCop>();
-            SetField(scene.HoloCop, "movementController", movementController);
-            SetField(scene.HoloCop, "motor", motor);
-            SetField(scene.HoloCop, "originMotor", motor);
-            SetField(scene.HoloCop, "animator", animator);
-            SetField(scene.HoloCop, "originAnimator", animator);
+            GameObject holoCopy = new GameObject("HoloCopy");
+            holoCopy.SetActive(false);
+            scene.HoloCopy = holoCopy.AddComponent<HoloCopy>();
+            SetField(scene.HoloCopy, "movementController", movementController);
+            SetField(scene.HoloCopy, "motor", motor);
+            SetField(scene.HoloCopy, "originMotor", motor);
+            SetField(scene.HoloCopy, "animator", animator);
+            SetField(scene.HoloCopy, "originAnimator", animator);
 
             GameObject marker = new GameObject("Marker");
             marker.SetActive(false);
@@ -96,7 +96,7 @@ namespace Example
             entryPoint.MarkerConfig = scene.MarkerConfig;
             entryPoint.ActionConfigs = new[] { scene.StuggerConfig };
             entryPoint.Entity = scene.Player;
-            entryPoint.HoloCop = scene.HoloCop;
+            entryPoint.HoloCopy = scene.HoloCopy;
             battleMode.SetActive(true);
 
             return scene;

@@ -112,7 +112,7 @@ namespace Example
 
             return string.Format(CultureInfo.InvariantCulture, "Player {0} yaw {1} | markers {2} | preview {3}",
                                  player.position, yaw, markers.Length > 0 ? string.Join(" ", markers) : "none",
-                                 scene.HoloCop.gameObject.activeSelf ? "on" : "off");
+                                 scene.HoloCopy.gameObject.activeSelf ? "on" : "off");
         }
     }
 }

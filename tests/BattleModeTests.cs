@@ -37,7 +37,7 @@ namespace Tests
             scene.Action(ControlActions.Select).Press();
             Frames(2);
 
-            Assert.True(scene.HoloCop.gameObject.activeSelf);
+            Assert.True(scene.HoloCopy.gameObject.activeSelf);
             Assert.NotNull(GameObject.Find("Player_SnapshotGhost"));
             Assert.Equal(0.85f, Tint(scene));
             List<float> distances = new List<float>();
@@ -57,7 +57,7 @@ namespace Tests
             Frames(3);
 
             Assert.Equal(Vector3.zero, scene.Player.transform.position);
-            Assert.False(scene.HoloCop.gameObject.activeSelf);
+            Assert.False(scene.HoloCopy.gameObject.activeSelf);
             Assert.Null(GameObject.Find("Player_SnapshotGhost"));
             Assert.Equal(0f, Tint(scene));
         }

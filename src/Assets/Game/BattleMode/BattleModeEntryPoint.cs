@@ -29,7 +29,7 @@ namespace Code.OfficeGame.BattleMode
 
         public EntityProperties Entity;
 
-        public HoloCop HoloCop;
+        public HoloCopy HoloCopy;
 
         private Dictionary<DeciderType, BattleActionDecider> _deciders;
 
@@ -116,7 +116,7 @@ namespace Code.OfficeGame.BattleMode
             Entity.EntityPreviewVisuals.ShowPreviewState();
             BattleActionData data = action.MountAndGetFrames(Entity, result);
 
-            await HoloCop.Simulate((holo, delta) =>
+            await HoloCopy.Simulate((holo, delta) =>
             {
                 action.Tick(delta, Entity, result, data);
 

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Code.OfficeGame.BattleMode.Actions.HoloCopy
 {
-    public class HoloCop : MonoBehaviour
+    public class HoloCopy : MonoBehaviour
     {
         public MovementController Controller => movementController;
         public Animator Animator => animator;
@@ -18,7 +18,7 @@ namespace Code.OfficeGame.BattleMode.Actions.HoloCopy
         [SerializeField] private Animator animator;
         [SerializeField] private Animator originAnimator;
         private static readonly int VelocityForward = Animator.StringToHash("VelocityForward");
-        private Func<HoloCop, float, bool> _action;
+        private Func<HoloCopy, float, bool> _action;
         private Vector3 _initialMotorPosition;
         private Quaternion _initialMotorRotation;
         private int _initialAnimationState;
@@ -51,7 +51,7 @@ namespace Code.OfficeGame.BattleMode.Actions.HoloCopy
             Physics.SyncTransforms();
         }
         
-        public async UniTask Simulate(Func<HoloCop, float, bool> action, CancellationToken ctx)
+        public async UniTask Simulate(Func<HoloCopy, float, bool> action, CancellationToken ctx)
         {
             _action = action;
             const float fixedDt = 1f / 60f;
