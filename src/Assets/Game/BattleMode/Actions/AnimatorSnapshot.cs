@@ -170,8 +170,8 @@ namespace Code.OfficeGame.BattleMode.Actions
                 // Reconstruct simple states
                 if (!layerState.IsInTransition || layerState.NextFullPathHash == 0)
                 {
-                    float normalizedTime = layerState.NormalizedTime * layerState.StateLength;
-                    targetAnimator.CrossFadeInFixedTime(layerState.FullPathHash, 0f, i, normalizedTime);
+                    float timeInState = layerState.NormalizedTime * layerState.StateLength;
+                    targetAnimator.CrossFadeInFixedTime(layerState.FullPathHash, 0f, i, timeInState);
                     targetAnimator.Update(0f); // flush graph evaluation
                     continue;
                 }

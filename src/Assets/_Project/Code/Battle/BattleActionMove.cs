@@ -31,9 +31,9 @@ namespace Code.OfficeGame.BattleMode.Actions
             MovementBattleActionData
                 data = new MovementBattleActionData();
 
-            PositionBattleActionDeciderResult decider = (PositionBattleActionDeciderResult)result;
+            PositionBattleActionDeciderResult positionResult = (PositionBattleActionDeciderResult)result;
             Vector3 currentPosition = entity.KinematicCharacterMotor.TransientPosition;
-            Vector3 targetPosition = decider.Position;
+            Vector3 targetPosition = positionResult.Position;
 
             Vector3 directVector = targetPosition - currentPosition;
             directVector.y = 0f;
@@ -48,7 +48,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                 data.Corners = null;
 
                 float angleDiff = Quaternion.Angle(entity.KinematicCharacterMotor.TransientRotation,
-                                                   decider.Rotation);
+                                                   positionResult.Rotation);
 
                 if (angleDiff < 1f)
                 {
@@ -143,7 +143,7 @@ namespace Code.OfficeGame.BattleMode.Actions
         {
             if (battleActionData is not MovementBattleActionData
                                                             movementData ||
-                battleActionDecisionResult is not PositionBattleActionDeciderResult positionDecider)
+                battleActionDecisionResult is not PositionBattleActionDeciderResult positionResult)
             {
                 battleActionData.Finished = true;
 
@@ -160,15 +160,15 @@ namespace Code.OfficeGame.BattleMode.Actions
 
                 // Угол до цели на текущем фрейме
                 float angleToTarget = Quaternion.Angle(movementController.Motor.TransientRotation,
-                                                       positionDecider.Rotation);
+                                                       positionResult.Rotation);
 
                 // Оставшееся количество фреймов (включая текущий), на которое делим оставшийся угол
-                int checkFrame = Mathf.Max(1, movementData.TotalFrames - movementData.CurrentFrame + 1);
-                float frameRate = angleToTarget / checkFrame;
+                int remainingFrames = Mathf.Max(1, movementData.TotalFrames - movementData.CurrentFrame + 1);
+                float stepAngle = angleToTarget / remainingFrames;
 
                 Quaternion currentRotation = Quaternion.RotateTowards(movementController.Motor.TransientRotation,
-                                                                      positionDecider.Rotation,
-                                                                      frameRate);
+                                                                      positionResult.Rotation,
+                                                                      stepAngle);
 
                 entity.KinematicCharacterMotor.SetRotation(currentRotation, true);
 
@@ -178,7 +178,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                 // Завершаем по истечении фреймов или при достижении целевого угла
                 if (movementData.CurrentFrame >= movementData.TotalFrames || angleToTarget <= 0.5f)
                 {
-                    entity.KinematicCharacterMotor.SetRotation(positionDecider.Rotation, true);
+                    entity.KinematicCharacterMotor.SetRotation(positionResult.Rotation, true);
                     battleActionData.Finished = true;
                 }
 
@@ -187,7 +187,7 @@ namespace Code.OfficeGame.BattleMode.Actions
 
             if (movementData.Corners == null || movementData.CurrentCornerIndex >= movementData.Corners.Length)
             {
-                entity.KinematicCharacterMotor.SetRotation(positionDecider.Rotation, true);
+                entity.KinematicCharacterMotor.SetRotation(positionResult.Rotation, true);
                 StopMovementAndFinish(movementController);
                 battleActionData.Finished = true;
 
@@ -198,8 +198,7 @@ namespace Code.OfficeGame.BattleMode.Actions
             if (!movementData.WasStarted)
             {
                 movementData.WasStarted = true;
-                float crossParams = 1.0f / 6.0f;
-                entity.animator.CrossFadeInFixedTime(MoveStateHash, crossParams);
+                entity.animator.CrossFadeInFixedTime(MoveStateHash, 1.0f / 6.0f);
             }
 
             Vector3 currentPosition = entity.KinematicCharacterMotor.TransientPosition;
@@ -222,7 +221,7 @@ namespace Code.OfficeGame.BattleMode.Actions
 
             if (movementData.CurrentCornerIndex >= movementData.Corners.Length)
             {
-                entity.KinematicCharacterMotor.SetRotation(positionDecider.Rotation, true);
+                entity.KinematicCharacterMotor.SetRotation(positionResult.Rotation, true);
                 StopMovementAndFinish(movementController);
                 battleActionData.Finished = true;
 
@@ -251,7 +250,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                                           : 1f;
 
             Quaternion lookRotation = isPointReachedByRotationOnly
-                                          ? positionDecider.Rotation
+                                          ? positionResult.Rotation
                                           : moveDir.sqrMagnitude > 0.0001f
                                               ? Quaternion
                                                   .LookRotation(moveDir,
@@ -276,7 +275,7 @@ namespace Code.OfficeGame.BattleMode.Actions
 
             if (isFinalCorner && remainingFinalVector.sqrMagnitude <= StoppingDistance * StoppingDistance)
             {
-                entity.KinematicCharacterMotor.SetRotation(positionDecider.Rotation, true);
+                entity.KinematicCharacterMotor.SetRotation(positionResult.Rotation, true);
                 StopMovementAndFinish(movementController);
                 battleActionData.Finished = true;
             }

@@ -18,9 +18,9 @@ namespace Code.OfficeGame.BattleMode.Actions
 
         private int StuggerStateHash => Animator.StringToHash("Stugger");
 
-        public BattleActionStugger(MultipleConfig<BattleActionParameters> actionData)
+        public BattleActionStugger(MultipleConfig<BattleActionParameters> actionConfigs)
         {
-            _actionParameters = actionData.Configs.SingleOrDefault(x => x.ActionType == ActionType);
+            _actionParameters = actionConfigs.Configs.SingleOrDefault(x => x.ActionType == ActionType);
         }
 
         public override BattleActionType ActionType => BattleActionType.Stugger;

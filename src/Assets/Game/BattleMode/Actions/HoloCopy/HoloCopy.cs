@@ -40,7 +40,6 @@ namespace Code.OfficeGame.BattleMode.Actions.HoloCopy
 
         private void ReturnToSnapshot()
         {
-            bool baseRootMotion = animator.applyRootMotion;
             animator.Play(_initialAnimationState, 0, _initialNormalizedTime);
             animator.Update(0);
             
