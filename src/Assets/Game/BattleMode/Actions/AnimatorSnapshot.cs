@@ -13,7 +13,7 @@ namespace Code.OfficeGame.BattleMode.Actions
             public float StateLength;
             public float LayerWeight;
             public bool IsInTransition;
-            // 2. Look-Ahead state properties
+            // Look-Ahead state properties
             public int NextFullPathHash;
             public float NextNormalizedTime;
             public float NextStateLength;
@@ -56,7 +56,7 @@ namespace Code.OfficeGame.BattleMode.Actions
             _speed = animator.speed;
             _applyRootMotion = animator.applyRootMotion;
 
-            // 1. Capture Layers
+            // Capture Layers
             int layerCount = animator.layerCount;
             _layers = new LayerStateSnapshot[layerCount];
             for (int i = 0; i < layerCount; i++)
@@ -94,7 +94,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                  _layers[i] = layerSnapshot;
             }
 
-            // 2. Capture Parameters
+            // Capture Parameters
             int paramCount = animator.parameterCount;
             _parameters = new ParameterSnapshot[paramCount];
             for (var i = 0; i < paramCount; i++)
@@ -130,11 +130,11 @@ namespace Code.OfficeGame.BattleMode.Actions
         {
             if (targetAnimator == null || _layers == null) return;
 
-            // 0. Disable root motion on target so SetFloat calls don't apply un-scaled delta translations
+            // Disable root motion on target so SetFloat calls don't apply un-scaled delta translations
             targetAnimator.applyRootMotion = false; 
             targetAnimator.speed = _speed;
 
-            // 1. Restore Parameters
+            // Restore Parameters
             if (_parameters != null)
             {
                 for (var i = 0; i < _parameters.Length; i++)
@@ -176,18 +176,18 @@ namespace Code.OfficeGame.BattleMode.Actions
                     continue;
                 }
 
-                // 2. Look-ahead Transition Reconstruction
+                // Look-ahead Transition Reconstruction
                 // Both states are set at their captured times and the blend is started at its captured
                 // progress, so no other layer is advanced.
                 
                 float timeInCurrentState = layerState.NormalizedTime * layerState.StateLength;
                 float timeInNextState = layerState.NextNormalizedTime * layerState.NextStateLength;
 
-                // Step 1: Initialize base state with an instant cross-fade
+                // Initialize base state with an instant cross-fade
                 targetAnimator.CrossFadeInFixedTime(layerState.FullPathHash, 0f, i, timeInCurrentState);
                 targetAnimator.Update(0f);      // Force graph initialization
 
-                // Step 2: Blend to target state over the full transition duration, from the elapsed part of it
+                // Blend to target state over the full transition duration, from the elapsed part of it
                 targetAnimator.CrossFadeInFixedTime(layerState.NextFullPathHash, layerState.TotalTransitionDuration, i, timeInNextState,
                                                     layerState.ElapsedTransitionTime / layerState.TotalTransitionDuration);
                 targetAnimator.Update(0f);      // flush graph evaluation

@@ -153,7 +153,7 @@ namespace Code.OfficeGame.BattleMode.Actions
             MovementController movementController = entity.MovementController;
             movementController.Freeze = false;
 
-            // 1. ЛОГИКА ЧИСТОГО ПОВОРОТА ТЕЛА
+            // ЛОГИКА ЧИСТОГО ПОВОРОТА ТЕЛА
             if (movementData.IsRotateOnly)
             {
                 movementData.CurrentFrame++;
@@ -194,7 +194,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                 return;
             }
 
-            // 2. ЛОГИКА ДВИЖЕНИЯ ПО ПУТИ
+            // ЛОГИКА ДВИЖЕНИЯ ПО ПУТИ
             if (!movementData.WasStarted)
             {
                 movementData.WasStarted = true;

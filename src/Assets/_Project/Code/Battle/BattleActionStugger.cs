@@ -68,14 +68,14 @@ namespace Code.OfficeGame.BattleMode.Actions
                 entity.animator.CrossFadeInFixedTime(StuggerStateHash, transitionSeconds);
             }
 
-            // === РУЧНОЕ ПЕРЕМЕЩЕНИЕ ПРИ ОТБРАСЫВАНИИ ===
+            // РУЧНОЕ ПЕРЕМЕЩЕНИЕ ПРИ ОТБРАСЫВАНИИ
             if (data.KnockbackDistance > 0f && data.KnockbackSpeed > 0f &&
                 data.KnockbackDirection.sqrMagnitude > 0.0001f)
             {
                 // Сколько отскакиваем за этот тик
                 float stepDistance = Mathf.Min(data.KnockbackSpeed * tickDelta, data.KnockbackDistance);
 
-                // 1. РАЗВОРОТ: поворачиваемся лицом против направления отбрасывания
+                // РАЗВОРОТ: поворачиваемся лицом против направления отбрасывания
                 Quaternion targetRotation =
                     Quaternion.LookRotation(-data.KnockbackDirection, Vector3.up);
 
@@ -84,7 +84,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                                                      lerpT);
                 entity.KinematicCharacterMotor.SetRotation(newRot);
 
-                // 2. ПОЗИЦИЯ
+                // ПОЗИЦИЯ
                 data.KnockbackDistance -= stepDistance;
                 Vector3 movement = data.KnockbackDirection * stepDistance;
 
@@ -93,7 +93,6 @@ namespace Code.OfficeGame.BattleMode.Actions
                                                              movement
                                                             );
             }
-            // === КОНЕЦ ===
 
             data.CurrentFrame++;
 

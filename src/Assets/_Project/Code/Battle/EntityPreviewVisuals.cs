@@ -91,7 +91,7 @@ namespace Code.OfficeGame.BattleMode.Actions
 
         public void ShowPreviewState(bool spawnStaticSnapshotGhost = true)
         {
-            // 1. ВКЛЮЧАЕМ ГОСТЯ ТОЛЬКО ЕСЛИ ЭТО ЯВНО РАЗРЕШЕНО
+            // ВКЛЮЧАЕМ ГОСТЯ ТОЛЬКО ЕСЛИ ЭТО ЯВНО РАЗРЕШЕНО
             if (spawnStaticSnapshotGhost && snapshotGhostMaterial != null)
             {
                 _snapshotGhostRoot.transform.SetPositionAndRotation(transform.position, transform.rotation);
@@ -118,7 +118,7 @@ namespace Code.OfficeGame.BattleMode.Actions
                 _snapshotGhostRoot.SetActive(true);
             }
 
-            // 2. ПЕРСОНАЖ ВСЕГДА МЕНЯЕТ ВНЕШНИЙ ВИД ЧЕРЕЗ MKToon
+            // ПЕРСОНАЖ ВСЕГДА МЕНЯЕТ ВНЕШНИЙ ВИД ЧЕРЕЗ MKToon
             ApplyPreviewLookToMainModel();
         }
 
